@@ -89,7 +89,7 @@ namespace UnityEngine
 
 	public class Material : Object { }
 
-	public enum LineAlignment { View, TransformZ }
+	public enum LineAlignment { TransformZ }
 
 	public class LineRenderer : Behaviour
 	{
