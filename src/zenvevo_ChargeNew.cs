@@ -364,7 +364,7 @@ public class zenvevo_ChargeNew : MonoBehaviour
 				rigidbody.velocity = Vector3.zero;
 				rigidbody.rotation = Quaternion.identity;
 				rigidbody.AddForce(heightVector * 3500f, ForceMode.Impulse);
-				Vector3 torque = new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), Random.Range(-1, 1));
+				Vector3 torque = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 				rigidbody.AddTorque((heightVector + torque) * 7500f); // Add torque
 			}
 		}
@@ -387,7 +387,7 @@ public class zenvevo_ChargeNew : MonoBehaviour
 			{
 				// Only every chargeCountReduction-th charge plays sound, limiting overlapping
 				// audio.
-				if (index >= BlastingAudioManager.instance.chargeCountReduction && index % BlastingAudioManager.instance.chargeCountReduction == 0)
+				if (index % BlastingAudioManager.instance.chargeCountReduction == 0)
 				{
 					BlastingAudioManager.instance.PlayChargeSounds(transform);
 				}

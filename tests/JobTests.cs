@@ -216,16 +216,18 @@ public class JobTests
 	[Fact]
 	public void SoundsPlayFromPoolsAfterDelaysAndStop()
 	{
+		Program.Audio.chargeCountReduction = 2;
 		Click(0, 0);
 		Click(2, 0);
 		Wire(0, 0, 2, 0);
 		double blast = AudioSettings.dspTime;
-		Run("blast", "frames 2");
+		Run("blast", "frames 1");
 		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
-		Run("frames 2");
-		// Charge 1 fires 50 ms after the blast, heard after the sound's travel from it to the camera.
+		Run("frames 3");
+		// Charge 0 fires 25 ms after the blast, heard after the sound's travel from it to the camera;
+		// the reduction skips charge 1.
 		AudioSource ignition = Assert.Single(Playing("ignition"));
-		Assert.InRange(ignition.startTime - System.Math.Sqrt(13) / 343 - blast, 0.05, 0.05 + 1 / 60.0);
+		Assert.InRange(ignition.startTime - 3.0 / 343 - blast, 0.025, 0.025 + 1 / 60.0);
 		Assert.InRange(Playing("explosion").Single().startTime - ignition.startTime, 0.1, 0.3);
 		Assert.InRange(Playing("debris").Single().startTime - ignition.startTime, 0.5, 1.0);
 		Assert.True(Program.Audio.rumbleSource.isPlaying);
@@ -245,7 +247,7 @@ public class JobTests
 		Wire(0, 0, 4, 0);
 		Run("blast", "frames 4");
 		Assert.Single(Playing("ignition"));
-		Assert.Equal(2, Playing("explosion").Count());
+		Assert.Equal(3, Playing("explosion").Count());
 	}
 
 	[Fact]
