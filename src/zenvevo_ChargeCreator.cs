@@ -71,12 +71,6 @@ public class zenvevo_ChargeCreator : MonoBehaviour
 		}
 	}
 
-	private void FixedUpdate()
-	{
-		bool isUIOpen = SimpleFileBrowser.FileBrowser.IsOpen;
-
-	}
-
 	private void GetSnappedPosition()
 	{
 		Vector2 mousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -141,7 +135,7 @@ public class zenvevo_ChargeCreator : MonoBehaviour
 			// Only the first charge gets a blaster, placed 3 units below and wired to it.
 			if (FindObjectOfType<zenvevo_blasterNew>() == null)
 			{
-				GameObject blaster = (GameObject)Instantiate(_blasterPrefab);
+				GameObject blaster = Instantiate(_blasterPrefab);
 				blaster.transform.position = go.transform.position - Vector3.up * 3f;
 				blaster.transform.parent = _chargeContainer.transform;
 				blaster.GetComponent<zenvevo_blasterNew>()._connectedCharge = chargeNew;
