@@ -441,18 +441,18 @@ public class zenvevo_ChargeNew : MonoBehaviour
 			radius = Mathf.RoundToInt(_explosiveLength * _diameter / 2500f) + 1;
 			length = Mathf.RoundToInt(_length);
 		}
-		else if (force >= 0.5f && force < 0.9)
+		else if (force >= 0.5f && force < 0.9f)
 		{
-			radius = Mathf.RoundToInt((_explosiveLength * _diameter / 5000f)) + 1;
-			length = Mathf.RoundToInt((_length / Random.Range(1f, 3f)));
+			radius = Mathf.RoundToInt(_explosiveLength * _diameter / 5000f) + 1;
+			length = Mathf.RoundToInt(_length / Random.Range(1f, 3f));
 			// Weaker bands cut the length and force; stronger bands widen the radius and boost
 			// force.
 			_force /= 1.5f;
 		}
 		else if (force < 0.5f)
 		{
-			radius = Mathf.RoundToInt((((Random.value * _explosiveLength * _diameter) / 7500f))) + 1;
-			length = Mathf.RoundToInt((_length / 3f));
+			radius = Mathf.RoundToInt(Random.value * _explosiveLength * _diameter / 7500f) + 1;
+			length = Mathf.RoundToInt(_length / 3f);
 			_force /= 2.5f;
 		}
 		else if (force > 1.1f && force <= 1.5f)
